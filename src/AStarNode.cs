@@ -91,7 +91,7 @@ namespace CoreUtil
         /// <summary>
         /// Used when a cheaper route is found; H and state stay unchanged.
         /// </summary>
-        public void ReAssign(AStarNode _aStarParent, float _costG)
+        public void ReAssign(AStarNode _aStarParent, float _costG = 0)
         {
             aStarParent = _aStarParent;
             aStarCostG = _costG;

@@ -19,7 +19,7 @@ namespace CoreUtil
 
         public AStarNode Request(AARect2 _worldBounds, CollisionNode _parentNode,
                                  AStarNode _aStarParent,
-                                 float _costG, float _costH)
+                                 float _costG = 0, float _costH = 0)
         {
             // Grows by 256 slots at a time, e.g. the 257th request resizes 256 to 512.
             if (nodePoolArray == null)

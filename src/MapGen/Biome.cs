@@ -18,6 +18,21 @@ namespace CoreUtil.MapGen
 		Ice = 11,
 	}
 	
+	public enum HeightType
+	{
+		/// <summary>
+		/// In the order in which Generator.UpdateTypes climbs the height bands.
+		/// </summary>
+		DeepWater,
+		ShallowWater,
+		Shore,
+		Sand,
+		Grass,
+		Forest,
+		Rock,
+		Snow,
+	}
+	
 	public enum TileType
 	{
 		Normal = 0,
