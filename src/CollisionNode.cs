@@ -300,9 +300,7 @@ namespace CoreUtil
 					//Have child nodes and we should propagate to them instead of subdividing here
 					foreach (var subNode in children)
 					{
-						// Unlike the subdividing path, an existing child receives the entry only
-						// if it contains the entry entirely.
-						if (subNode.WorldBounds.Contains(_entry.Bounds))
+						if (subNode.WorldBounds.Intersects(_entry.Bounds))
 						{
 							subNode.AddStaticCollisionEntry(_entry);
 							++containedArea;
@@ -315,8 +313,8 @@ namespace CoreUtil
 			if (containedArea == 4 || WorldBounds.Width == (.5f)) 
 			{
 				// Reached when all four quadrants are touched, in which case no split happens. On
-				// the existing-children path, it is reached when all four children contain the
-				// bounds.
+				// the existing-children path, it is reached when the entry reaches all four
+				// children.
 				StaticBlocked = true;
 				Blocked = true;
 				Height = 2.0f; 

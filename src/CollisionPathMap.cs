@@ -415,9 +415,8 @@ namespace CoreUtil
 
                 Vec2 targetDest = _end;
 
-                // bestDist holds a squared distance. So this returns _start when a blocker is
-                // within about 0.71 units (the square root of 0.5), not 0.5.
-                if (bestDist <= c_minNodeSize)
+                // bestDist holds a squared distance, so it is compared with c_minNodeSize squared.
+                if (bestDist <= c_minNodeSize * c_minNodeSize)
                 {
                     return _start;
                 }

@@ -1,28 +1,32 @@
+using System.Threading;
+
 namespace CoreUtil
 {
 	/// <summary>
-	/// The base methods do nothing; locking happens only where a subclass overrides them.
+	/// Recursive, so a caller holding a lock shared by several containers can use each of them.
 	/// </summary>
 	public class ShardsReaderWriterLock
 	{
+		private readonly ReaderWriterLockSlim rwl = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+
 		public object timeOut {
 			get; set;
 		}
 		
 		public virtual void EnterWriteLock() {
-			
+			rwl.EnterWriteLock();
 		}
 		
 		public virtual void ExitWriteLock() {
-			
+			rwl.ExitWriteLock();
 		}
 		
 		public virtual void EnterReadLock() {
-			
+			rwl.EnterReadLock();
 		}
 		
 		public virtual void ExitReadLock() {
-			
+			rwl.ExitReadLock();
 		}
 	}
 }

@@ -557,8 +557,7 @@ namespace CoreUtil.MapGen
                 return;
             }
 
-            // Derived from the cell coordinates rather than the gradient.
-            Data.Aspect[index] = (float) (Math.Atan2(x, y) - Math.PI/2);
+            Data.Aspect[index] = (float) (Math.Atan2(gradX, gradY) - Math.PI/2);
         }
 
         private void LoadTiles()

@@ -62,8 +62,8 @@ namespace CoreUtil.MapGen
 
         public UnityEngine.Color GetUnityColor()
         {
-            // The bytes are passed as-is, so channels land on the 0..255 scale, not 0..1.
-            return new UnityEngine.Color(r, g, b, a);
+            // Unity's channels run from 0 to 1.
+            return new UnityEngine.Color(r / 255f, g / 255f, b / 255f, a / 255f);
         }
     }
 }

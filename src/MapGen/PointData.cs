@@ -316,8 +316,7 @@ namespace CoreUtil.MapGen
         };
 
         /// <summary>
-        /// Counts nine cells but divides by 8, so the weights sum to 9/8. A uniform block gives
-        /// 1.125. Off-map cells count as DeepWater.
+        /// Shares of the nine cells, summing to 1. Off-map cells count as DeepWater.
         /// </summary>
         public Dictionary<BiomeType, float> Biomes(int x, int y)
         {
@@ -338,7 +337,7 @@ namespace CoreUtil.MapGen
             // enumerating Keys throws.
             foreach (var bt in result.Keys.ToList())
             {
-                result[bt] = result[bt] / 8f;
+                result[bt] = result[bt] / 9f;
             }
             return result;
         }

@@ -77,10 +77,9 @@ namespace CoreUtil.ShardEngineMath
             }
             else
             {
+                m_results.Clear();
                 if (m_results.Capacity < maxResults)
                     m_results.Capacity = maxResults;
-                else
-                    m_results.Clear();
             }
         }
     }
