@@ -254,7 +254,9 @@ namespace CoreUtil
 			}
 		}
 
-		public void AddStaticCollisionEntry(StaticCollisionEntry _entry)
+		public void AddStaticCollisionEntry(StaticCollisionEntry _entry,
+											Dictionary<UInt64, List<CollisionNode>> _reverseDynamicLookup,
+											Dictionary<UInt32, List<CollisionNode>> _reversePermanentLookup)
 		{
 			int containedArea = 0;
 			// Assume the _bounds are less than twice the size of the node resolution
@@ -287,12 +289,13 @@ namespace CoreUtil
 
 							if (containedNodes[xIndex])
 							{
-								newChild.AddStaticCollisionEntry(_entry);
+								newChild.AddStaticCollisionEntry(_entry, _reverseDynamicLookup, _reversePermanentLookup);
 							}
 
 							children[xIndex] = newChild;
 							++xIndex;
 						}
+						PropagateCollision(_reverseDynamicLookup, _reversePermanentLookup);
 					}
 				}
 				else
@@ -302,7 +305,7 @@ namespace CoreUtil
 					{
 						if (subNode.WorldBounds.Intersects(_entry.Bounds))
 						{
-							subNode.AddStaticCollisionEntry(_entry);
+							subNode.AddStaticCollisionEntry(_entry, _reverseDynamicLookup, _reversePermanentLookup);
 							++containedArea;
 						}
 					}
@@ -424,6 +427,11 @@ namespace CoreUtil
 					parent.OnChildEmpty();
 				}
 			}
+
+			if (Blocked && !StaticBlocked)
+			{
+				RecalculateHeight();
+			}
 		}
 
 		/// <summary>
@@ -543,7 +551,7 @@ namespace CoreUtil
 			{
 				foreach (var child in children)
 				{
-					child.ForEachLeaf(_callback);
+					child.ForEach(_callback);
 				}
 			}
 		}
@@ -711,8 +719,15 @@ namespace CoreUtil
 						}
 						foreach (var entryList in dynamicCollisionEntries)
 						{
-							node.dynamicCollisionEntries[entryList.Key] = entryList.Value;
-							_reverseDynamicLookup[entryList.Key].Add(node);
+							// Each leaf keeps its own list, joined to any entries it already holds
+							// for the same object.
+							List<CollisionEntry> entries;
+							if (!node.dynamicCollisionEntries.TryGetValue(entryList.Key, out entries))
+							{
+								node.dynamicCollisionEntries[entryList.Key] = entries = new List<CollisionEntry>();
+								_reverseDynamicLookup[entryList.Key].Add(node);
+							}
+							entries.AddRange(entryList.Value);
 						}
 					}
 					if (permanentCollisionEntries != null)
@@ -723,8 +738,13 @@ namespace CoreUtil
 						}
 						foreach (var entryList in permanentCollisionEntries)
 						{
-							node.permanentCollisionEntries[entryList.Key] = entryList.Value;
-							_reversePermanentLookup[entryList.Key].Add(node);
+							List<CollisionEntry> entries;
+							if (!node.permanentCollisionEntries.TryGetValue(entryList.Key, out entries))
+							{
+								node.permanentCollisionEntries[entryList.Key] = entries = new List<CollisionEntry>();
+								_reversePermanentLookup[entryList.Key].Add(node);
+							}
+							entries.AddRange(entryList.Value);
 						}
 					}
 					node.StaticBlocked = node.StaticBlocked || StaticBlocked;

@@ -106,7 +106,7 @@ namespace CoreUtil
                                     Bounds = bounds
                                 };
 
-                            rootNode.AddStaticCollisionEntry(entry);
+                            rootNode.AddStaticCollisionEntry(entry, ReverseDynamicEntryLookup, ReversePermanentEntryLookup);
                         }
                     }
                     else
@@ -128,7 +128,7 @@ namespace CoreUtil
                             Bounds = bounds
                         };
 
-                    rootNode.AddStaticCollisionEntry(entry);
+                    rootNode.AddStaticCollisionEntry(entry, ReverseDynamicEntryLookup, ReversePermanentEntryLookup);
                 }
             }
         }
@@ -327,7 +327,9 @@ namespace CoreUtil
             bool success = SearchB(startPathNode, _mobileEntries);
             if (!success)
             {
-                if (_pathAsCloseAsPossible)
+                // With no pooled node that has a parent, not one step leads from the start, so
+                // that fails like any other search.
+                if (_pathAsCloseAsPossible && nodePool.GetAll().Any(item => item.AStarParent != null))
                 {
                     // Takes the first pooled node, in pool order, that has a parent. The
                     // destination is then clipped to how far a straight line from that node's

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 
 namespace CoreUtil
 {
@@ -38,11 +39,12 @@ namespace CoreUtil
         }
         
         /// <summary>
-        /// A plain text prefix test; no name is resolved.
+        /// A plain text prefix test; no name is resolved. Covers 10/8, 172.16/12, 192.168/16 and
+        /// loopback.
         /// </summary>
         public bool IsPrivateIP()
         {
-            return ipAddress.StartsWith("10.") || ipAddress.StartsWith("172.16.") || ipAddress.StartsWith("192.168.") || ipAddress.StartsWith("localhost");
+            return ipAddress.StartsWith("10.") || Regex.IsMatch(ipAddress, @"^172\.(1[6-9]|2[0-9]|3[01])\.") || ipAddress.StartsWith("192.168.") || ipAddress.StartsWith("localhost") || ipAddress.StartsWith("127.");
         }
         
         /// <summary>

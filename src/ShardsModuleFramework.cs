@@ -619,7 +619,7 @@ namespace CoreUtil
         /// </summary>
         public void ForEach(Action<T> _functor)
         {
-            rwl.EnterWriteLock();
+            rwl.EnterReadLock();
             try
             {
                 // The functor must not add or remove items from this list, or the foreach
@@ -631,7 +631,7 @@ namespace CoreUtil
             }
             finally
             {
-                rwl.ExitWriteLock();
+                rwl.ExitReadLock();
             }
         }
 
@@ -661,14 +661,14 @@ namespace CoreUtil
         public List<TOutput> ConvertAll<TOutput>(Converter<T, TOutput> _converter)
         {
             List<TOutput> convertedList = null;
-            rwl.EnterWriteLock();
+            rwl.EnterReadLock();
             try
             {
                 convertedList = internalList.ConvertAll(_converter);
             }
             finally
             {
-                rwl.ExitWriteLock();
+                rwl.ExitReadLock();
             }
 
             return convertedList;

@@ -72,6 +72,35 @@ namespace CoreUtil.Tests
         }
 
         [Fact]
+        public void StaticRectangleOverABlockedNodeKeepsItBlocked()
+        {
+            var map = MapWith(null, "1 1 3 3", "0.25 0.25 0.75 0.75");
+            Assert.False(map.IsPassable(new Vec2(2.5f, 2.5f)));
+
+            map.AddDynamicCollisionEntry(2, Box(8, 8, 4));
+            map.LoadStaticCollisionData(new MemoryStream(Encoding.UTF8.GetBytes("<StaticCollisionData><Node x1=\"8.25\" y1=\"8.25\" x2=\"8.75\" y2=\"8.75\" /></StaticCollisionData>")));
+            Assert.False(map.IsPassable(new Vec2(11, 11)));
+            map.RemoveCollisionEntriesForObject(2, new Vec2(10, 10));
+            Assert.True(map.IsPassable(new Vec2(11, 11)));
+            Assert.False(map.IsPassable(new Vec2(8.5f, 8.5f)));
+        }
+
+        [Fact]
+        public void AnObjectsEntriesStayOnTheirOwnLeavesWhenANodeSplits()
+        {
+            var map = MapWith(null);
+            map.AddDynamicCollisionEntry(5, Box(0, 0, 4));
+            map.AddDynamicCollisionEntry(5, Box(0, 0, 1, 3));
+            map.AddPermanentCollisionEntry(6, Box(-8, -8, 4));
+            map.AddPermanentCollisionEntry(6, Box(-8, -8, 1, 3));
+
+            Assert.Equal(new[] { 1f, 3f }, map.GetDynamicCollisionEntriesForLoc(new Vec3(0.5f, 0, 0.5f)).Select(e => e.Value.Height).OrderBy(h => h));
+            Assert.Single(map.GetDynamicCollisionEntriesForLoc(new Vec3(3, 0, 3)));
+            Assert.Equal(new[] { 1f, 3f }, map.GetPermanentCollisionEntriesForLoc(new Vec3(-7.5f, 0, -7.5f)).Select(e => e.Value.Height).OrderBy(h => h));
+            Assert.Single(map.GetPermanentCollisionEntriesForLoc(new Vec3(-5, 0, -5)));
+        }
+
+        [Fact]
         public void DynamicAndPermanentEntriesBlockUntilRemoved()
         {
             var map = MapWith(null);

@@ -84,6 +84,13 @@ namespace CoreUtil.Tests
             Assert.NotEmpty(blocked);
             Assert.All(blocked, p => Assert.Contains(rects, r => r.Contains(p)));
             Assert.Contains(open, p => !rects.Any(r => r.Contains(p)));
+            // Each rectangle starts on a blocked sample, down to the smallest.
+            Assert.All(rects, r =>
+            {
+                float x = r.Left, y = r.Top;
+                generator.WorldToLocal(ref x, ref y);
+                Assert.False(data.IsPassable(x, y));
+            });
         }
 
         [Fact]
@@ -98,6 +105,16 @@ namespace CoreUtil.Tests
             Assert.True(eroded.Data.Height.Sum() < plain.Data.Height.Sum());
             Assert.True(eroded.Data.Height.Zip(plain.Data.Height, (e, p) => e > p).Count(b => b) > 0);
             Assert.NotEqual(Generate(64, true, 99).Data.Height, eroded.Data.Height);
+
+            // A light erosion: moisture and heat take their height shift once, from the final
+            // heights, and water raised to land is land.
+            var dry = Generate(64, false, 2);
+            var light = Generate(64, true, 2, 100).Data;
+            var untouched = Enumerable.Range(0, light.SizeSquare).Where(i => light.Height[i] == dry.Data.Height[i] && light.Height[i] > 0).ToList();
+            Assert.NotEmpty(untouched);
+            Assert.All(untouched, i => Assert.Equal((dry.Data.Heat[i], dry.Data.Moisture[i]), (light.Heat[i], light.Moisture[i])));
+            Assert.Contains(Enumerable.Range(0, light.SizeSquare), i => dry.Data.IsWater[i] && light.HeightType[i] > HeightType.ShallowWater);
+            Assert.All(Enumerable.Range(0, light.SizeSquare), i => Assert.Equal(light.HeightType[i] <= HeightType.ShallowWater, light.IsWater[i]));
 
             var report = new MapGenerator();
             report.Init(new MapSettings { Size = 32, ErosionEnabled = true, ErosionSteps = 100 });

@@ -95,6 +95,10 @@ namespace CoreUtil.Tests
             var closest = Path(map, 5, 0, 20, 0, asCloseAsPossible: true);
             Assert.NotNull(closest);
             Assert.All(closest, p => Assert.True(map.IsPassable(p)));
+
+            // Walled in on every side, the start square has no step to offer.
+            var boxed = CollisionTests.MapWith(null, "-2 -2 4 0", "-2 2 4 4", "-2 0 0 2", "2 0 4 2");
+            Assert.Null(Path(boxed, 1, 1, 10, 1, asCloseAsPossible: true));
         }
 
         [Fact]

@@ -22,6 +22,9 @@ namespace CoreUtil.Tests
             Assert.NotEqual(new ServerAddress("192.168.1.5", 7001), address);
             Assert.True(address.IsPrivateIP());
             Assert.True(new ServerAddress("localhost", 1).IsPrivateIP());
+            Assert.True(new ServerAddress("172.20.0.1", 1).IsPrivateIP());
+            Assert.True(new ServerAddress("127.0.0.1", 1).IsPrivateIP());
+            Assert.False(new ServerAddress("172.32.0.1", 1).IsPrivateIP());
             Assert.False(new ServerAddress("8.8.8.8", 1).IsPrivateIP());
         }
 
@@ -62,6 +65,9 @@ namespace CoreUtil.Tests
             Assert.Equal(1000000000L, new DateTime(2001, 9, 9, 1, 46, 40, DateTimeKind.Utc).ToUnixTime());
             Assert.Equal(new DateTime(2026, 1, 1, 0, 0, 0), new DateTime(2025, 12, 31, 23, 40, 0).NextHour());
             Assert.Equal(new DateTime(2026, 3, 1), new DateTime(2026, 2, 28, 13, 5, 0).NextDay());
+            var utc = new DateTime(2001, 9, 9, 1, 46, 40, DateTimeKind.Utc);
+            Assert.Equal((DateTimeKind.Utc, 1000000800L), (utc.NextHour().Kind, utc.NextHour().ToUnixTime()));
+            Assert.Equal((DateTimeKind.Utc, 1000080000L), (utc.NextDay().Kind, utc.NextDay().ToUnixTime()));
         }
 
         [Fact]

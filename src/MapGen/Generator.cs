@@ -199,6 +199,11 @@ namespace CoreUtil.MapGen
             GetData();
             ProfileStop("GetData");
 
+            // LoadTiles shifts Moisture and Heat in place, so the raw maps are kept for a second
+            // pass after erosion.
+            var moisture = (double[]) Data.Moisture.Clone();
+            var heat = (double[]) Data.Heat.Clone();
+
             ProfileStart();
             LoadTiles();
             ProfileStop("LoadTiles");
@@ -211,8 +216,10 @@ namespace CoreUtil.MapGen
 
                 ProfileStart();
                 _erosion.Erode();
-                // Reclassification reads Moisture and Heat after they were already adjusted in
-                // place, so the height-based adjustments are applied a second time.
+                // Reclassification starts again from the raw Moisture and Heat, so the
+                // height-based adjustments are applied once, from the eroded heights.
+                Data.Moisture = moisture;
+                Data.Heat = heat;
                 LoadTiles();
                 ProfileStop("Erosion");
             }
@@ -270,19 +277,23 @@ namespace CoreUtil.MapGen
             foreach (var e in resetEvents)
             {
                 e.WaitOne();
+                e.Dispose();
             }
         }
 
         /// <summary>
-        /// Quadtree merge. Once a rectangle reaches node size it is emitted whole. A larger
-        /// rectangle with every in-bounds sample blocked becomes one rectangle. A mixed rectangle
-        /// is split further, and an all-passable one adds nothing.
+        /// Quadtree merge. Once a rectangle reaches node size it is emitted whole when its top-left
+        /// sample is blocked. A larger rectangle with every in-bounds sample blocked becomes one
+        /// rectangle. A mixed rectangle is split further, and an all-passable one adds nothing.
         /// </summary>
         private void GenerateStaticCollision(AARect2 curRect)
         {
             if (curRect.Width <= Settings.CollisionNodeSize)
             {
-                AddStaticCollisionForAARect(curRect);
+                if (!Data.IsPassable(curRect.Left, curRect.Top))
+                {
+                    AddStaticCollisionForAARect(curRect);
+                }
                 return;
             }
 
@@ -388,9 +399,10 @@ namespace CoreUtil.MapGen
             var i = y*_settings.Size + x;
 
             // HeightMap
+            // Cleared first, because erosion can raise a water cell to land before a second pass.
+            Data.IsWater[i] = false;
             if (Data.Height[i] < _settings.DeepWater)
             {
-                // Cells with any other height type never set IsWater here, so it must start false.
                 Data.HeightType[i] = HeightType.DeepWater;
                 Data.IsWater[i] = true;
             }

@@ -107,6 +107,7 @@ namespace CoreUtil.MapGen
             foreach (var e in resetEvents)
             {
                 e.WaitOne();
+                e.Dispose();
             }
 
             // Min and max must start at extreme values. A flat map gives max equal to min and

@@ -152,7 +152,7 @@ namespace CoreUtil.MapGen
         {
             if (File.Exists(presetPath))
             {
-                var file = File.OpenText(presetPath);
+                using var file = File.OpenText(presetPath);
                 var xmlSerializer = new XmlSerializer(typeof (MapSettings));
                 var reader = XmlReader.Create(file, new XmlReaderSettings {DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null});
                 var m = (MapSettings) xmlSerializer.Deserialize(reader);

@@ -26,14 +26,14 @@ namespace CoreUtil.ShardEngineMath
         {
             // Example: 23:40 truncates to 23:00, and the added hour rolls over to 00:00 the next
             // day.
-            System.DateTime hour = new(date.Year, date.Month, date.Day, date.Hour, 0, 0);
+            System.DateTime hour = new(date.Year, date.Month, date.Day, date.Hour, 0, 0, date.Kind);
             return hour.AddHours(1);
         }
 
         [LuaBuiltin(Name = "NextDay")]
         public static System.DateTime NextDay(this System.DateTime date)
         {
-            System.DateTime day = new(date.Year, date.Month, date.Day, 0, 0, 0);
+            System.DateTime day = new(date.Year, date.Month, date.Day, 0, 0, 0, date.Kind);
             return day.AddDays(1);
         }
 

@@ -86,7 +86,10 @@ namespace CoreUtil.ShardPools
         /// </summary>
         public void Free()
         {
-            m_FreeStreams.Clear();
+            lock (this)
+            {
+                m_FreeStreams.Clear();
+            }
         }
 
         public void GetStats(out string name, out int freeCount, out int initialCapcity, out int currentCapacity, out int bufferSize, out int misses)
@@ -178,7 +181,10 @@ namespace CoreUtil.ShardPools
 
         public void Free()
         {
-            m_FreeStreams.Clear();
+            lock (this)
+            {
+                m_FreeStreams.Clear();
+            }
         }
 
         public void GetStats(out string name, out int freeCount, out int initialCapcity, out int currentCapacity, out int bufferSize, out int misses)
