@@ -81,7 +81,7 @@ namespace CoreUtil
 			// Store the entry here when it covers this whole leaf. Also store it when the node is
 			// at the 0.5 minimum and cannot split, even if it is only partly covered.
 			if ((_entry.CollisionBounds.Contains(WorldBounds) && (children == null))
-				|| WorldBounds.Width == (.5f) )
+				|| WorldBounds.Width == CollisionPathMap.c_minNodeSize )
 			{
 				//Don't subdivide any more here, because all or some of it is blocked and we haven't subdivided on this branch yet
 				//  If some of it is dynamically blocked and some of it has permanent blocks, then sub-divide
@@ -115,16 +115,16 @@ namespace CoreUtil
 
 					int containedArea = 0;
 					bool[] containedNodes = new bool[4];
-					int xIndex = 0;
+					int childIndex = 0;
 					foreach (var subNode in subNodes)
 					{
 						if (subNode.Intersects(_entry.CollisionBounds))
 						{
 							++containedArea;
-							containedNodes[xIndex] = true;
+							containedNodes[childIndex] = true;
 						}
 
-						++xIndex;
+						++childIndex;
 					}
 
 					if (containedArea > 0) //At least some of the collision region intersects our bounds
@@ -133,18 +133,18 @@ namespace CoreUtil
 						// indexed x*2+z, matching GetChild, so Subdivide must yield the quadrants
 						// in that order.
 						children = new CollisionNode[4];
-						xIndex = 0;
+						childIndex = 0;
 						foreach (var subNode in subNodes)
 						{
 							var newChild = new CollisionNode(this) { WorldBounds = subNode };
 
-							if (containedNodes[xIndex])
+							if (containedNodes[childIndex])
 							{
 								newChild.AddDynamicCollisionEntry(_objectId, _entry, _reverseDynamicLookup, _reversePermanentLookup);
 							}
 
-							children[xIndex] = newChild;
-							++xIndex;
+							children[childIndex] = newChild;
+							++childIndex;
 						}
 						// This runs after the new entry has reached the children. Whatever this
 						// node held before is pushed down to every leaf and this node is cleared,
@@ -176,7 +176,7 @@ namespace CoreUtil
 		{
 			// Same placement rules as dynamic entries, keyed by permanent id instead of object id.
 			if ((_entry.CollisionBounds.Contains(WorldBounds) && (children == null))
-				|| WorldBounds.Width == (.5f))
+				|| WorldBounds.Width == CollisionPathMap.c_minNodeSize)
 			{
 				if (permanentCollisionEntries == null)
 				{
@@ -205,33 +205,33 @@ namespace CoreUtil
 
 					int containedArea = 0;
 					bool[] containedNodes = new bool[4];
-					int xIndex = 0;
+					int childIndex = 0;
 					foreach (var subNode in subNodes)
 					{
 						if (subNode.Intersects(_entry.CollisionBounds))
 						{
 							++containedArea;
-							containedNodes[xIndex] = true;
+							containedNodes[childIndex] = true;
 						}
 
-						++xIndex;
+						++childIndex;
 					}
 
 					if (containedArea > 0) //At least some of the collision region intersects our bounds
 					{
 						children = new CollisionNode[4];
-						xIndex = 0;
+						childIndex = 0;
 						foreach (var subNode in subNodes)
 						{
 							var newChild = new CollisionNode(this) { WorldBounds = subNode };
 
-							if (containedNodes[xIndex])
+							if (containedNodes[childIndex])
 							{
 								newChild.AddPermanentCollisionEntry(_permanentId, _entry, _reverseDynamicLookup, _reversePermanentLookup);
 							}
 
-							children[xIndex] = newChild;
-							++xIndex;
+							children[childIndex] = newChild;
+							++childIndex;
 						}
 						PropagateCollision(_reverseDynamicLookup, _reversePermanentLookup);
 					}
@@ -260,40 +260,40 @@ namespace CoreUtil
 		{
 			int containedArea = 0;
 			// Assume the _bounds are less than twice the size of the node resolution
-			if (WorldBounds.Width > (.5f)) 
+			if (WorldBounds.Width > CollisionPathMap.c_minNodeSize) 
 			{
 				if (children == null)
 				{
 					var subNodes = WorldBounds.Subdivide();
 					bool[] containedNodes = new bool[4];
-					int xIndex = 0;
+					int childIndex = 0;
 					foreach (var subNode in subNodes)
 					{
 						if (subNode.Intersects(_entry.Bounds))
 						{
 							++containedArea;
-							containedNodes[xIndex] = true;
+							containedNodes[childIndex] = true;
 						}
 
-						++xIndex;
+						++childIndex;
 					}
 
 					//Short circuit these cases
 					if (containedArea > 0 && containedArea < 4) // If it touches none or all of the sub nodes, then don't subdivide
 					{
 						children = new CollisionNode[4];
-						xIndex = 0;
+						childIndex = 0;
 						foreach (var subNode in subNodes)
 						{
 							var newChild = new CollisionNode(this){ WorldBounds = subNode };
 
-							if (containedNodes[xIndex])
+							if (containedNodes[childIndex])
 							{
 								newChild.AddStaticCollisionEntry(_entry, _reverseDynamicLookup, _reversePermanentLookup);
 							}
 
-							children[xIndex] = newChild;
-							++xIndex;
+							children[childIndex] = newChild;
+							++childIndex;
 						}
 						PropagateCollision(_reverseDynamicLookup, _reversePermanentLookup);
 					}
@@ -313,14 +313,14 @@ namespace CoreUtil
 			}
 
 			//Need to check this here because new children may contain more hashes after subdividing
-			if (containedArea == 4 || WorldBounds.Width == (.5f)) 
+			if (containedArea == 4 || WorldBounds.Width == CollisionPathMap.c_minNodeSize) 
 			{
 				// Reached when all four quadrants are touched, in which case no split happens. On
 				// the existing-children path, it is reached when the entry reaches all four
 				// children.
 				StaticBlocked = true;
 				Blocked = true;
-				Height = 2.0f; 
+				Height = CollisionPathMap.c_maxBlockedHeight; 
 			}
 		}
 
@@ -625,7 +625,7 @@ namespace CoreUtil
 					}
 
 					//Break of the loop and return the last nodes we checked
-					if (nodeBounds.Width <= (.5f))
+					if (nodeBounds.Width <= CollisionPathMap.c_minNodeSize)
 					{
 						break;
 					}
@@ -659,7 +659,7 @@ namespace CoreUtil
 		{
 			if (StaticBlocked)
 			{
-				Height = 2.0f;
+				Height = CollisionPathMap.c_maxBlockedHeight;
 				return;
 			}
 			Height = 0;
@@ -699,8 +699,7 @@ namespace CoreUtil
 				return null;
 			}
 
-			var xIndex = _xIndex * 2;
-			return children[xIndex + _zIndex];
+			return children[_xIndex * 2 + _zIndex];
 		}
 
 		private void PropagateCollision(Dictionary<UInt64, List<CollisionNode>> _reverseDynamicLookup,

@@ -23,8 +23,7 @@ namespace CoreUtil
 
             // Visual (XML) collision uses this minus degrees conversion whereas the TransformHelper
             // class always uses positive 360 degree convention.
-            var rotateMat = new Mat4();
-            rotateMat = Mat4.NewRotateByDegrees(-_objectRotation.X, -_objectRotation.Y, -_objectRotation.Z);
+            var rotateMat = Mat4.NewRotateByDegrees(-_objectRotation.X, -_objectRotation.Y, -_objectRotation.Z);
 
             var finalTransformMat = rotateMat * translateMat;
 
@@ -339,8 +338,7 @@ namespace CoreUtil
                     {
                         if (item.AStarParent != null)
                         {
-                            Vec2 newDest = EvaluatePathSegment(item.WorldBounds.Center, destPos2);
-                            destPos2 = newDest;
+                            destPos2 = EvaluatePathSegment(item.WorldBounds.Center, destPos2);
                             endPathNode = item;
                             break;
                         }
@@ -436,7 +434,7 @@ namespace CoreUtil
                     // The mover is tested as a circle of radius c_minNodeSize.
                     MobileCollisionEntry mobileEntry = new MobileCollisionEntry() { Center = _start, Radius = collisionSize };
 
-                    float deg = 0.0f;
+                    float fraction = 0.0f;
                     Vec2 lastPos = _start;
                     bool bump = false;
                     // This would be better if we calculated the time between now and the next time this will be called per tick / per client, then we could per tick/client calculate how far they can travel!
@@ -445,14 +443,14 @@ namespace CoreUtil
                         // Advances a quarter unit along the segment each pass. With 2 units to
                         // cover, the fraction grows by 0.125, giving eight probes before it
                         // reaches targetDest.
-                        deg += (collisionSize / 2.0f) / maxRangeFromSource;
-                        if (deg >= 1.0f)
+                        fraction += (collisionSize / 2.0f) / maxRangeFromSource;
+                        if (fraction >= 1.0f)
                         {
                             mobileEntry.Center = targetDest;
                         }
                         else
                         {
-                            mobileEntry.Center = _start.LerpTo(targetDest, deg);
+                            mobileEntry.Center = _start.LerpTo(targetDest, fraction);
                         }
 
                         for (int index = 0; index < _mobileEntries.Length &&
@@ -629,10 +627,10 @@ namespace CoreUtil
                 {
                     // Offsets 0 and 180 are tried once; 45, 90 and 135 are tried on both sides of
                     // the direction to the source, giving eight spots per ring.
-                    bool collinear = offset != 180.0f && offset != 0.0f;
+                    bool bothSides = offset != 180.0f && offset != 0.0f;
                     for(int i = -1; i <= 1; i+=2)
                     {
-                        if (collinear || (!collinear && i == -1) )
+                        if (bothSides || (!bothSides && i == -1) )
                         {
                             Vec2 pos = _destPos.Project(i * offset + parentDir, dist);
                             AStarNode node = GetPathNodeAtLoc(pos, _mobileEntries);

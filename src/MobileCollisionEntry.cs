@@ -71,8 +71,8 @@ namespace CoreUtil
 		public Boolean IntersectsAARect(CoreUtil.ShardEngineMath.AARect2 _rect)
 		{
 			var circlePos = _rect.Center;
-			var deltaX = (Single)System.Math.Abs(this.Center.X - circlePos.X);
-			var deltaZ = (Single)System.Math.Abs(this.Center.Z - circlePos.Z);
+			var deltaX = System.Math.Abs(this.Center.X - circlePos.X);
+			var deltaZ = System.Math.Abs(this.Center.Z - circlePos.Z);
 
 			if (deltaX > ((_rect.Width / 2) + this.Radius))
 				return false;
@@ -93,12 +93,12 @@ namespace CoreUtil
 
 		public Boolean IsPointInCircle(CoreUtil.ShardEngineMath.Vec2 point)
 		{
-			Single deltaX = (Single)System.Math.Abs(point.X - this.Center.X);
+			Single deltaX = System.Math.Abs(point.X - this.Center.X);
 
 			if (deltaX > this.Radius)
 				return false;
 
-			Single deltaZ = (Single)System.Math.Abs(point.Z - this.Center.Z);
+			Single deltaZ = System.Math.Abs(point.Z - this.Center.Z);
 
 			if (deltaZ > this.Radius)
 				return false;
