@@ -87,14 +87,14 @@ namespace CoreUtil.MapGen
         /// <summary>
         /// Sobel 3x3 kernels, used by UpdateSlope to take the height gradient in x and y.
         /// </summary>
-        private static int[,] sobolkernelX =
+        private static int[,] sobelKernelX =
                 {
                     {-1, 0, 1},
                     {-2, 0, 2},
                     {-1, 0, 1}
                 };
 
-        private static int[,] sobolkernelY =
+        private static int[,] sobelKernelY =
                 {
                     {-1, -2, -1},
                     {0, 0, 0},
@@ -299,8 +299,8 @@ namespace CoreUtil.MapGen
 
             // If every sample falls outside the map, both flags stay true and the whole rectangle
             // is emitted as collision.
-            var allSame = true;
-            var allDifferent = true;
+            var allBlocked = true;
+            var allPassable = true;
 
             for (double y = curRect.Top; y < curRect.Bottom; y += Settings.CollisionNodeSize)
             {
@@ -313,22 +313,22 @@ namespace CoreUtil.MapGen
 
                     if (!Data.IsPassable(x, y))
                     {
-                        allDifferent = false;
+                        allPassable = false;
                     }
                     else
                     {
-                        allSame = false;
+                        allBlocked = false;
                     }
                 }
             }
 
-            if (allSame)
+            if (allBlocked)
             {
                 AddStaticCollisionForAARect(curRect);
                 return;
             }
 
-            if (!allDifferent)
+            if (!allPassable)
             {
                 foreach (var c in curRect.Subdivide())
                 {
@@ -545,22 +545,22 @@ namespace CoreUtil.MapGen
         /// </summary>
         private void UpdateSlope(int index, int x, int y, bool skipAspect = false)
         {
-            var gradX = sobolkernelX[0, 0] * Data.HeightValue(x - 1, y - 1) +
-                    sobolkernelX[0, 1] * Data.HeightValue(x, y - 1) +
-                    sobolkernelX[0, 2] * Data.HeightValue(x + 1, y - 1) +
-                    sobolkernelX[1, 0] * Data.HeightValue(x - 1, y) + sobolkernelX[1, 1] * Data.HeightValue(x, y) +
-                    sobolkernelX[1, 2] * Data.HeightValue(x + 1, y) +
-                    sobolkernelX[2, 0] * Data.HeightValue(x - 1, y + 1) +
-                    sobolkernelX[2, 1] * Data.HeightValue(x, y + 1) +
-                    sobolkernelX[2, 2] * Data.HeightValue(x + 1, y + 1);
-            var gradY = sobolkernelY[0, 0] * Data.HeightValue(x - 1, y - 1) +
-                        sobolkernelY[0, 1] * Data.HeightValue(x, y - 1) +
-                        sobolkernelY[0, 2] * Data.HeightValue(x + 1, y - 1) +
-                        sobolkernelY[1, 0] * Data.HeightValue(x - 1, y) + sobolkernelY[1, 1] * Data.HeightValue(x, y) +
-                        sobolkernelY[1, 2] * Data.HeightValue(x + 1, y) +
-                        sobolkernelY[2, 0] * Data.HeightValue(x - 1, y + 1) +
-                        sobolkernelY[2, 1] * Data.HeightValue(x, y + 1) +
-                        sobolkernelY[2, 2] * Data.HeightValue(x + 1, y + 1);
+            var gradX = sobelKernelX[0, 0] * Data.HeightValue(x - 1, y - 1) +
+                    sobelKernelX[0, 1] * Data.HeightValue(x, y - 1) +
+                    sobelKernelX[0, 2] * Data.HeightValue(x + 1, y - 1) +
+                    sobelKernelX[1, 0] * Data.HeightValue(x - 1, y) + sobelKernelX[1, 1] * Data.HeightValue(x, y) +
+                    sobelKernelX[1, 2] * Data.HeightValue(x + 1, y) +
+                    sobelKernelX[2, 0] * Data.HeightValue(x - 1, y + 1) +
+                    sobelKernelX[2, 1] * Data.HeightValue(x, y + 1) +
+                    sobelKernelX[2, 2] * Data.HeightValue(x + 1, y + 1);
+            var gradY = sobelKernelY[0, 0] * Data.HeightValue(x - 1, y - 1) +
+                        sobelKernelY[0, 1] * Data.HeightValue(x, y - 1) +
+                        sobelKernelY[0, 2] * Data.HeightValue(x + 1, y - 1) +
+                        sobelKernelY[1, 0] * Data.HeightValue(x - 1, y) + sobelKernelY[1, 1] * Data.HeightValue(x, y) +
+                        sobelKernelY[1, 2] * Data.HeightValue(x + 1, y) +
+                        sobelKernelY[2, 0] * Data.HeightValue(x - 1, y + 1) +
+                        sobelKernelY[2, 1] * Data.HeightValue(x, y + 1) +
+                        sobelKernelY[2, 2] * Data.HeightValue(x + 1, y + 1);
 
             Data.Slope[index] = ((float) Math.Sqrt(gradX*gradX + gradY*gradY))*10.0;
 

@@ -112,26 +112,26 @@ namespace CoreUtil.MapGen
 
             // Min and max must start at extreme values. A flat map gives max equal to min and
             // divides by zero below.
-            int spec = _settings.Size*_settings.Size;
-            while (spec-- > 0)
+            int cellIndex = _settings.Size*_settings.Size;
+            while (cellIndex-- > 0)
             {
-                if (Data.Height[spec] > Data.MaxHeight)
-                    Data.MaxHeight = Data.Height[spec];
+                if (Data.Height[cellIndex] > Data.MaxHeight)
+                    Data.MaxHeight = Data.Height[cellIndex];
 
-                if (Data.Height[spec] < Data.MinHeight)
-                    Data.MinHeight = Data.Height[spec];
+                if (Data.Height[cellIndex] < Data.MinHeight)
+                    Data.MinHeight = Data.Height[cellIndex];
 
-                if (Data.Heat[spec] > Data.MaxHeat)
-                    Data.MaxHeat = Data.Heat[spec];
+                if (Data.Heat[cellIndex] > Data.MaxHeat)
+                    Data.MaxHeat = Data.Heat[cellIndex];
 
-                if (Data.Heat[spec] < Data.MinHeat)
-                    Data.MinHeat = Data.Heat[spec];
+                if (Data.Heat[cellIndex] < Data.MinHeat)
+                    Data.MinHeat = Data.Heat[cellIndex];
 
-                if (Data.Moisture[spec] > Data.MaxMoisture)
-                    Data.MaxMoisture = Data.Moisture[spec];
+                if (Data.Moisture[cellIndex] > Data.MaxMoisture)
+                    Data.MaxMoisture = Data.Moisture[cellIndex];
 
-                if (Data.Moisture[spec] < Data.MinMoisture)
-                    Data.MinMoisture = Data.Moisture[spec];
+                if (Data.Moisture[cellIndex] < Data.MinMoisture)
+                    Data.MinMoisture = Data.Moisture[cellIndex];
             }
 
             var cell = 0;
