@@ -53,13 +53,13 @@ namespace CoreUtil
                 // dropped even when this file yields none.
                 accessEntries = new Dictionary<string, AccessEntry>();
 
-                XmlSerializer seralizer = new XmlSerializer(typeof(AccessList));
+                XmlSerializer serializer = new XmlSerializer(typeof(AccessList));
                 XmlReader reader = null;
 
                 try
                 {
                     reader = XmlReader.Create(fileIn);
-                    AccessList list = seralizer.Deserialize(reader) as AccessList;
+                    AccessList list = serializer.Deserialize(reader) as AccessList;
 
                     if (list == null || list.Items == null)
                     {

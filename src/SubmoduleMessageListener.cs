@@ -163,7 +163,7 @@ namespace CoreUtil
         public bool ProcessMessage(SubmoduleMessage _msg)
         {
             bool bWasProcessed = false;
-            bool bRef = false;
+            bool bNoBaseType = false;
             Type currentType = _msg.GetType();
             do
             {
@@ -175,9 +175,9 @@ namespace CoreUtil
                 else
                 {
                     currentType = currentType.BaseType;
-                    bRef = currentType == null;
+                    bNoBaseType = currentType == null;
                 }
-            } while (!bWasProcessed && !bRef);
+            } while (!bWasProcessed && !bNoBaseType);
             return bWasProcessed;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using CoreUtil.ShardEngineMath;
 
 namespace CoreUtil.ShardEngineMath
 {
